@@ -158,6 +158,7 @@ namespace JpgViewer
 
                 if (flag)
                 {
+                    imagetext.ClearText(fs);
                     imagetext.AddText(fs, journalModel.getXML());
                 }
             }

@@ -469,8 +469,9 @@ namespace JpgViewer
                     }
                 }
 
-                // Reached only after the loop finishes without an early return. It writes the
-                // whole model, corrected records included, back through the stream.
+                // Reached only after the loop finishes without an early return. It replaces the
+                // note with the whole model, corrected records included, through the stream.
+                converter.ClearText(fs);
                 converter.AddText(fs, journalModel.getXML());
             }
         }

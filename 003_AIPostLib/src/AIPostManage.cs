@@ -141,20 +141,20 @@ namespace AIPostLib
 						switch (FileItem.Value.FileType)
 						{
 							case "RECEIPT":
-								FileTypeFolder = @"領収書\";
+								FileTypeFolder = "領収書";
 								break;
 							case "PASSBOOK":
-								FileTypeFolder = @"通帳\";
+								FileTypeFolder = "通帳";
 								break;
 							case "INVOICE":
-								FileTypeFolder = @"請求書\";
+								FileTypeFolder = "請求書";
 								break;
 							default:
 								break;
 						}
 						string BasePath = DateTime.Now.ToString("yyyyMMdd");
-						AIOriginalFileData = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, @"03_Original\");
-						AIOCRFileData = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, @"02_解析結果\");
+						AIOriginalFileData = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, "03_Original");
+						AIOCRFileData = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, "02_解析結果");
 						// The relative path keeps any subfolders below 01_依頼. For sub\a.jpg, the
 						// original goes to 03_Original\sub\<yyyyMMdd>\a.jpg and the result name
 						// becomes 02_解析結果\sub\<yyyyMMdd>\a.jpg.
@@ -258,20 +258,20 @@ namespace AIPostLib
 				switch (FileType)
 				{
 					case "RECEIPT":
-						FileTypeFolder = @"領収書\";
+						FileTypeFolder = "領収書";
 						break;
 					case "PASSBOOK":
-						FileTypeFolder = @"通帳\";
+						FileTypeFolder = "通帳";
 						break;
 					case "INVOICE":
-						FileTypeFolder = @"請求書\";
+						FileTypeFolder = "請求書";
 						break;
 					default:
 						break;
 				}
 				string RetName = string.Empty;
 				string BasePath = DateTime.Now.ToString("yyyyMMdd");
-				string RetPath = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, @"02_解析結果\");
+				string RetPath = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, "02_解析結果");
 				string RetBasePath = RetPath;
 				RetPath = Path.Combine(RetBasePath, FilePath);
 				// FilePath comes from the server. If combining it would land outside 02_解析結果, only

@@ -180,9 +180,9 @@ namespace AIPostLib
 		/// </summary>
 		private void InitDirectoryCheck()
 		{
-			string FilePathReceipt = Path.Combine(_RootDirectory, "AIポスト", "領収書\\", "01_依頼\\");
-			string FilePathPassbook = Path.Combine(_RootDirectory, "AIポスト", "通帳\\", "01_依頼\\");
-			string FilePathInvoice = Path.Combine(_RootDirectory, "AIポスト", "請求書\\", "01_依頼\\");
+			string FilePathReceipt = Path.Combine(_RootDirectory, "AIポスト", "領収書", "01_依頼");
+			string FilePathPassbook = Path.Combine(_RootDirectory, "AIポスト", "通帳", "01_依頼");
+			string FilePathInvoice = Path.Combine(_RootDirectory, "AIポスト", "請求書", "01_依頼");
 			try
 			{
 				if (_License_Receipt)
@@ -243,13 +243,13 @@ namespace AIPostLib
 					// Creates the type folder with 01_依頼, 02_解析結果 and 03_Original beneath it,
 					// ignoring errors. The watcher is enabled only if the request folder exists
 					// afterwards. The passbook and invoice blocks below repeat the same steps.
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "領収書\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "領収書\\", "01_依頼\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "領収書\\", "02_解析結果\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "領収書\\", "03_Original\\"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "領収書"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "領収書", "01_依頼"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "領収書", "02_解析結果"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "領収書", "03_Original"));
 				}
 				catch { }
-				CheckFolder = Path.Combine(_RootDirectory, "AIポスト", "領収書\\", "01_依頼\\");
+				CheckFolder = Path.Combine(_RootDirectory, "AIポスト", "領収書", "01_依頼");
 				try
 				{
 					if (Directory.Exists(CheckFolder))
@@ -264,13 +264,13 @@ namespace AIPostLib
 			{
 				try
 				{
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "通帳\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "通帳\\", "01_依頼\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "通帳\\", "02_解析結果\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "通帳\\", "03_Original\\"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "通帳"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "通帳", "01_依頼"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "通帳", "02_解析結果"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "通帳", "03_Original"));
 				}
 				catch { }
-				CheckFolder = Path.Combine(_RootDirectory, "AIポスト", "通帳\\", "01_依頼\\");
+				CheckFolder = Path.Combine(_RootDirectory, "AIポスト", "通帳", "01_依頼");
 				try
 				{
 					if (Directory.Exists(CheckFolder))
@@ -285,13 +285,13 @@ namespace AIPostLib
 			{
 				try
 				{
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "請求書\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "請求書\\", "01_依頼\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "請求書\\", "02_解析結果\\"));
-					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "請求書\\", "03_Original\\"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "請求書"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "請求書", "01_依頼"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "請求書", "02_解析結果"));
+					Directory.CreateDirectory(Path.Combine(_RootDirectory, "AIポスト", "請求書", "03_Original"));
 				}
 				catch { }
-				CheckFolder = Path.Combine(_RootDirectory, "AIポスト", "請求書\\", "01_依頼\\");
+				CheckFolder = Path.Combine(_RootDirectory, "AIポスト", "請求書", "01_依頼");
 				try
 				{
 					if (Directory.Exists(CheckFolder))
@@ -422,13 +422,13 @@ namespace AIPostLib
 			switch (FileType)
 			{
 				case "RECEIPT":
-					FolderName = @"領収書\";
+					FolderName = "領収書";
 					break;
 				case "PASSBOOK":
-					FolderName = @"通帳\";
+					FolderName = "通帳";
 					break;
 				case "INVOICE":
-					FolderName = @"請求書\";
+					FolderName = "請求書";
 					break;
 				default:
 					return string.Empty;
@@ -436,7 +436,7 @@ namespace AIPostLib
 			// Builds <root>\AIポスト\<type>\01_依頼\ with a trailing separator. With root C:\R, the
 			// path C:\R\AIポスト\領収書\01_依頼\sub\a.jpg yields sub\a.jpg, and a path with any other
 			// prefix yields an empty string.
-			string rooType = Path.Combine(_RootDirectory, "AIポスト", FolderName, @"01_依頼\");
+			string rooType = Path.Combine(_RootDirectory, "AIポスト", FolderName, "01_依頼") + Path.DirectorySeparatorChar;
 			if (FullPath.IndexOf(rooType) != 0)
 			{
 				return string.Empty;

@@ -161,7 +161,7 @@ namespace AIPostCP
             foreach (string text2 in array)
             {
                 // For C:\data\x this builds C:\, C:\data\ and C:\data\x\ in turn.
-                text = text + text2 + "\\";
+                text = text + text2 + Path.DirectorySeparatorChar;
                 // A UNC path such as \\host\share splits with two empty leading parts, giving the
                 // prefixes "\" and "\\", which are not directories and are skipped.
                 if (!(text == "\\") && !(text == "\\\\"))

@@ -28,6 +28,7 @@ namespace Apps.Tests
             string path = MakeJpeg();
             long length = new FileInfo(path).Length;
             var text = new imagetext();
+            Assert.Equal(string.Empty, text.ReadText(path));
 
             text.AddText(path, "<journal>仕訳</journal>");
 

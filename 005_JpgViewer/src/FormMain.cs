@@ -270,9 +270,10 @@ namespace JpgViewer {
                 string before = text.ReadText(info.FilePath);
                 UpdateValue(info.FilePath, info.DataID);
                 if (text.ReadText(info.FilePath) != before) {
+                    string key = info.FilePath + "/" + info.DataID;
                     int count;
-                    _ConvertCount.TryGetValue(info.FilePath + "/" + info.DataID, out count);
-                    _ConvertCount[info.FilePath + "/" + info.DataID] = count + 1;
+                    _ConvertCount.TryGetValue(key, out count);
+                    _ConvertCount[key] = count + 1;
                 }
             }
             LoadList();

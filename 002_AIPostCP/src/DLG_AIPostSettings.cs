@@ -62,9 +62,9 @@ namespace AIPostCP
                 MessageBox.Show("AIPostフォルダが選択されていません。", "SPRAI AIポスト設定", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
-            // This check runs whether or not the checkbox is ticked, so a saved folder must always
-            // exist.
-            if (!Directory.Exists(this.textAIPost.Text))
+            // Like the check above, this runs only when the checkbox is ticked, so the service can
+            // be turned off whatever the folder field holds.
+            if (this.checkAIPost.Checked && !Directory.Exists(this.textAIPost.Text))
             {
                 MessageBox.Show("指定されたフォルダが存在していません。存在するフォルダを選択してください。", "SPRAI AIポスト設定", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;

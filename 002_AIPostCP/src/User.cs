@@ -58,12 +58,15 @@ namespace AIPostCP
 		public string WindowsPassword { get { return _Settings.WindowsPassword; } }
 
 		/// <summary>
-		/// このコンピューターのAIポスト設定をこのユーザで保存する。フォルダに接続できない、または使えない場合は例外
+		/// このコンピューターのAIポスト設定をこのユーザで保存する。利用する場合、フォルダに接続できない、または使えないときは例外
 		/// </summary>
 		public void SetAIPost(bool IsAIService, string AIPostFolder, string WindowsID, string WindowsPassword)
 		{
-			_Settings.ConnectServer(AIPostFolder, WindowsID, WindowsPassword);
-			Directory.CreateDirectory(Path.Combine(AIPostFolder, "AIポスト"));
+			if (IsAIService)
+			{
+				_Settings.ConnectServer(AIPostFolder, WindowsID, WindowsPassword);
+				Directory.CreateDirectory(Path.Combine(AIPostFolder, "AIポスト"));
+			}
 			_Settings.SetAIPost(UserID, IsAIService, AIPostFolder, WindowsID, WindowsPassword);
 		}
 	}

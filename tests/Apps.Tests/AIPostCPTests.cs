@@ -160,6 +160,16 @@ namespace Apps.Tests
                 SolLibTests.Field<Button>(cancelled, "buttonCancel").PerformClick();
                 Assert.Equal(DialogResult.Cancel, cancelled.DialogResult);
                 Assert.Equal(second, new LocalSettings(false).GetAIFolder());
+
+                // Turning the service off needs no folder.
+                var off = new DLG_AIPostSettings(SignIn());
+                off.Show();
+                Set(off, "checkAIPost", false);
+                Set(off, "textAIPost", "");
+                Assert.Empty(Messages(() => SolLibTests.Click(off, "buttonOK_Click")));
+                Assert.Equal(DialogResult.OK, off.DialogResult);
+                Assert.Equal("", new LocalSettings(false).GetAIFolder());
+                Assert.False(Directory.Exists("AIポスト"));
             }
         }
 

@@ -109,7 +109,7 @@ namespace AIPostLib
 			{
 				try
 				{
-					_service.RequestwaitFile.Remove(FilePath);
+					_service.RequestwaitFile.TryRemove(FilePath, out _);
 				}
 				catch { }
 				return;
@@ -131,12 +131,11 @@ namespace AIPostLib
 			{
 				try
 				{
-					// The file is read and moved only on the first pass, so a retry resends the
+					// The file is read and moved until a pass has done both, so a retry resends the
 					// same bytes instead of looking for a file that is no longer in the request
-					// folder.
+					// folder, and nothing is sent while the original is still there.
 					if (FileData == null)
 					{
-						FileData = _service.ReadFile(FilePath);
 						string FileTypeFolder = string.Empty;
 						switch (FileItem.Value.FileType)
 						{
@@ -168,9 +167,13 @@ namespace AIPostLib
 						// failure, because successful results are written by DownLoad.
 						AIOriginalFileData = getUniqueFilePath(AIOriginalFileData, Path.GetFileName(FilePath));
 						AIOCRFileData = getUniqueFilePath(AIOCRFileData, Path.GetFileName(FilePath));
+						// Read once the names are built, so that a file that cannot be read gets
+						// its error note where the result would have gone.
+						byte[] ReadData = _service.ReadFile(FilePath);
 						// Moving the original out of the request folder stops a later rescan from
 						// queuing it again.
 						File.Move(FilePath, AIOriginalFileData);
+						FileData = ReadData;
 					}
 					// A return of 1 means the upload was accepted. Any other value is retried,
 					// including the -1 that Upload returns when the call throws.
@@ -181,7 +184,7 @@ namespace AIPostLib
 							// Marks a request as outstanding, so the next UpLoad call waits until
 							// the reloaded server count is 0.
 							CenterRequestCount = 1;
-							_service.RequestwaitFile.Remove(FilePath);
+							_service.RequestwaitFile.TryRemove(FilePath, out _);
 						}
 						catch { }
 					}
@@ -197,7 +200,7 @@ namespace AIPostLib
 						{
 							// After the fifth retry the entry is removed, and a text note such as
 							// a.jpg.txt is written where the result would have gone.
-							_service.RequestwaitFile.Remove(FilePath);
+							_service.RequestwaitFile.TryRemove(FilePath, out _);
 							CreateErrFile(string.Format("{0}.txt", AIOCRFileData), "AI解析に失敗しました。\r\nインターネットへの接続状況を確認してください。");
 						}
 					}
@@ -205,7 +208,7 @@ namespace AIPostLib
 				catch
 				{
 					// Exceptions from reading, creating folders or moving the file take the same
-					// retry schedule as a rejected upload.
+					// retry schedule, and the same end, as a rejected upload.
 					if (RetryCount < 5)
 					{
 						RetryCount++;
@@ -214,6 +217,7 @@ namespace AIPostLib
 					}
 					else
 					{
+						_service.RequestwaitFile.TryRemove(FilePath, out _);
 						CreateErrFile(string.Format("{0}.txt", AIOCRFileData), "AI解析に失敗しました。\r\nインターネットへの接続状況を確認してください。");
 					}
 				}
@@ -288,9 +292,10 @@ namespace AIPostLib
 				RetPath = Path.Combine(Path.GetDirectoryName(RetPath), BasePath);
 				Directory.CreateDirectory(RetPath);
 				RetPath = getUniqueFilePath(RetPath, RetName);
+				bool IsCreated = true;
 				if (FileBinary != null)
 				{
-					CreateFile(RetPath, FileBinary);
+					IsCreated = CreateFile(RetPath, FileBinary);
 				}
 				else
 				{
@@ -298,10 +303,11 @@ namespace AIPostLib
 					// file.
 					CreateErrFile(string.Format("{0}.txt", RetPath), "AI解析に失敗しました。正しい画像ファイルか確認してください。");
 				}
-				// Receipt is confirmed even when only the error note was written. The local count
-				// is lowered only when the server accepts the confirmation, and at 0 further
+				// Receipt is confirmed even when only the error note was written, but not when the
+				// image could not be written, so the server keeps it for a later call. The local
+				// count is lowered only when the server accepts the confirmation, and at 0 further
 				// downloads wait for the next count reload.
-				if (_webService.DownloadComplete(_LocalSettings.UserID, _LocalSettings.GetWinProductId, _LocalSettings.GetPcName, ImageGuid) == 1)
+				if (IsCreated && _webService.DownloadComplete(_LocalSettings.UserID, _LocalSettings.GetWinProductId, _LocalSettings.GetPcName, ImageGuid) == 1)
 				{
 					CenterCompleteCount--;
 				}
@@ -367,18 +373,23 @@ namespace AIPostLib
 		/// </summary>
 		/// <param name="ImageFilePath">画像ファイルパス</param>
 		/// <param name="ImageData">画像情報</param>
-		public void CreateFile(string ImageFilePath, byte[] ImageData)
+		/// <returns>true: 書き込めた</returns>
+		public bool CreateFile(string ImageFilePath, byte[] ImageData)
 		{
 			try
 			{
-				// File.Create truncates an existing file of the same name, and write errors are
-				// swallowed.
+				// File.Create truncates an existing file of the same name, and a write error gives
+				// false.
 				using (FileStream fs = File.Create(ImageFilePath))
 				{
 					fs.Write(ImageData, 0, ImageData.Length);
 				}
+				return true;
 			}
-			catch { }
+			catch
+			{
+				return false;
+			}
 		}
 
 		/// <summary>

@@ -6,9 +6,10 @@
  * relative to the request folder. ReStart is the only entry point that changes watcher state: it
  * works out the active types from the licence list and rebuilds only when the root, the active set
  * or the reload flag has changed. FileSystemWatcher raises its events on thread-pool threads, so
- * RequestwaitFile is reached both from there and from AIPostManage.
+ * RequestwaitFile is reached both from there and from AIPostManage, and is a ConcurrentDictionary.
  */
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -90,7 +91,7 @@ namespace AIPostLib
 		/// <summary>
 		/// 依頼していないけど、依頼するファイル
 		/// </summary>
-		public Dictionary<string, UpFile> RequestwaitFile = new Dictionary<string, UpFile>();
+		public ConcurrentDictionary<string, UpFile> RequestwaitFile = new ConcurrentDictionary<string, UpFile>();
 
 		/// <summary>
 		/// コンストラクタ
@@ -106,9 +107,8 @@ namespace AIPostLib
 			// This is larger than the default 8192-byte buffer, so a burst of many new files is
 			// less likely to overflow it.
 			_FswReceipt.InternalBufferSize = 65536;	//約64KB
-			// Only the receipt watcher also reports directory names. A folder created or renamed
-			// there reaches Jpgfile_Create and is scanned as a whole, while the other two watchers
-			// see file names only.
+			// Each watcher also reports directory names, so a folder created or renamed there
+			// reaches Jpgfile_Create and is scanned as a whole.
 			_FswReceipt.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName;
 			_FswReceipt.IncludeSubdirectories = true;
 			// Created covers new files. Renamed covers files that arrive under another name and
@@ -118,14 +118,14 @@ namespace AIPostLib
 
 			_FswPassbook.Filter = @"*.*";
 			_FswPassbook.InternalBufferSize = 65536;	//約64KB
-			_FswPassbook.NotifyFilter = NotifyFilters.FileName;
+			_FswPassbook.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName;
 			_FswPassbook.IncludeSubdirectories = true;
 			_FswPassbook.Created += PassbookFile_Create;
 			_FswPassbook.Renamed += PassbookFile_Renamed;
 
 			_FswInvoice.Filter = @"*.*";
 			_FswInvoice.InternalBufferSize = 65536;	//約64KB
-			_FswInvoice.NotifyFilter = NotifyFilters.FileName;
+			_FswInvoice.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName;
 			_FswInvoice.IncludeSubdirectories = true;
 			_FswInvoice.Created += InvoiceFile_Create;
 			_FswInvoice.Renamed += InvoiceFile_Renamed;
@@ -169,10 +169,10 @@ namespace AIPostLib
 			// sitting in the request folders are picked up again.
 			RequestwaitFile.Clear();
 			_RootDirectory = RootDirectory;
-			// The scan runs before SetFolder creates the folders. For a new root it finds nothing,
-			// because DirectoryCheck skips folders that do not exist yet.
-			InitDirectoryCheck();
+			// SetFolder enables the watchers before the scan, so a file that arrives in between is
+			// seen by one or the other, and a file seen by both is queued once.
 			SetFolder();
+			InitDirectoryCheck();
 		}
 
 		/// <summary>
@@ -399,7 +399,7 @@ namespace AIPostLib
 						// and is not queued.
 						if (!string.IsNullOrEmpty(FileName))
 						{
-							RequestwaitFile.Add(FilePath, new UpFile(FileType, FileName));
+							RequestwaitFile.TryAdd(FilePath, new UpFile(FileType, FileName));
 						}
 					}
 				}

@@ -44,13 +44,20 @@ namespace Apps.Tests
             File.WriteAllText(Receipt(root, "01_依頼", "note.txt"), "x");
             var service = new AIPostServiceManage();
 
-            service.ReStart(true, root, new List<string> { "LICENSE_RECEIPT" }, false);
+            service.ReStart(true, root, new List<string> { "LICENSE_RECEIPT", "LICENSE_PASSBOOK" }, false);
             Assert.Equal(Path.Combine("sub", "a.jpg"), service.RequestwaitFile[Receipt(root, "01_依頼", "sub", "a.jpg")].FilePath);
             Assert.Equal("RECEIPT", service.RequestwaitFile.Values.Single().FileType);
 
             File.Copy(ImageTextTests.MakeJpeg(), Receipt(root, "01_依頼", "b.jpg"));
             SolLibTests.WaitFor(() => service.RequestwaitFile.ContainsKey(Receipt(root, "01_依頼", "b.jpg")));
             Assert.Equal("b.jpg", service.RequestwaitFile[Receipt(root, "01_依頼", "b.jpg")].FilePath);
+
+            // A folder moved into a request folder is scanned as a whole.
+            string batch = Path.Combine(NewRoot(), "batch");
+            Directory.CreateDirectory(batch);
+            File.Copy(ImageTextTests.MakeJpeg(), Path.Combine(batch, "c.jpg"));
+            Directory.Move(batch, Path.Combine(root, "AIポスト", "通帳", "01_依頼", "batch"));
+            SolLibTests.WaitFor(() => service.RequestwaitFile.ContainsKey(Path.Combine(root, "AIポスト", "通帳", "01_依頼", "batch", "c.jpg")));
 
             service.ReStart(false, root, new List<string> { "LICENSE_RECEIPT" }, false);
             Assert.Empty(service.RequestwaitFile);
@@ -101,6 +108,11 @@ namespace Apps.Tests
                 File.WriteAllText(Receipt(root, "02_解析結果", date, "a(1).jpg"), "taken");
                 manage.UpLoad();
                 manage.UpLoad();
+                // A result that can't be written stays on the server for the next call.
+                Directory.CreateDirectory(Receipt(root, "02_解析結果", date, "a(2).jpg"));
+                manage.DownLoad();
+                Assert.Single(stand.Users["u1"].Results);
+                Directory.Delete(Receipt(root, "02_解析結果", date, "a(2).jpg"));
                 manage.DownLoad();
                 Assert.Equal(File.ReadAllBytes(image), File.ReadAllBytes(Receipt(root, "02_解析結果", date, "a(2).jpg")));
                 Assert.Empty(stand.Users["u1"].Results);
@@ -112,6 +124,28 @@ namespace Apps.Tests
                 manage.UpLoad();
                 manage.DownLoad();
                 Assert.Equal(new byte[] { 1, 2 }, File.ReadAllBytes(Receipt(root, "02_解析結果", date, "x.jpg")));
+            }
+        }
+
+        [Fact]
+        public void AFileThatCannotBeMovedIsNotSentAndLeavesTheQueue()
+        {
+            AIPostWSService stand;
+            using (Host(out stand))
+            {
+                stand.Users["u1"].Data.LicenseList.Add("LICENSE_RECEIPT");
+                string root = NewRoot();
+                Directory.CreateDirectory(Receipt(root, "01_依頼"));
+                File.WriteAllText(Receipt(root, "03_Original"), "not a folder");
+                File.Copy(ImageTextTests.MakeJpeg(), Receipt(root, "01_依頼", "a.jpg"));
+                new LocalSettings(false).SetAIPost("u1", true, root, "", "");
+                var manage = new AIPostManage();
+
+                manage.UpLoad();
+
+                Assert.Empty(stand.Users["u1"].Log);
+                Assert.True(File.Exists(Receipt(root, "01_依頼", "a.jpg")));
+                Assert.Empty(SolLibTests.Field<AIPostServiceManage>(manage, "_service").RequestwaitFile);
             }
         }
 

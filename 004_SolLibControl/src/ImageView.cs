@@ -1,8 +1,8 @@
 /*
  * Shows one image file in a PictureBox: it loads the file on a worker task, turns it upright from
  * its EXIF orientation tag, and can draw red polygons from rectPoint onto a copy. SetImage records
- * the path and starts LoadImage. Each load request adds an id to a per-control queue, guarded by a
- * static busy flag, and waits until its id is first. Only the result for the path that is still
+ * the path and starts LoadImage. Each load request adds an id to a per-control queue, guarded by
+ * syncObject, and waits until its id is first. Only the result for the path that is still
  * current is shown. Zoom is kept in imageScale as a percent of the control's size. FitImage docks
  * the picture and lets it zoom itself; ScaleImage undocks it, sizes and places it by hand, and
  * after that the picture can be dragged. SetImageList turns on back and next buttons that wrap
@@ -53,8 +53,8 @@ namespace SolLib.Control
         private int imageScale = IMAGE_SCALE_DEF;
 
         /// <summary>
-        /// Upright decoded bitmap of the current file. The worker task writes it, and it may be the
-        /// very image the PictureBox shows, so rotating the display also changes it.
+        /// Upright decoded bitmap of the current file. The worker task writes it, and the PictureBox
+        /// shows a copy of it, so rotating the display leaves it upright.
         /// </summary>
         private Image _ImageCache = null;
         /// <summary>
@@ -75,11 +75,6 @@ namespace SolLib.Control
         /// </summary>
         private List<string> processList = new List<string>();
         private object syncObject = new object();
-        /// <summary>
-        /// Static, so every ImageView in the process shares this one busy flag, while each control
-        /// has its own processList.
-        /// </summary>
-        private static bool isLock = false;
 
 
         #region イベント処理
@@ -124,12 +119,12 @@ namespace SolLib.Control
         /// <param name="ImageFiles"></param>
         public void SetImageList(List<string> ImageFiles)
         {
-            // Clear acts on the list held before, then the caller's list itself is kept by
-            // reference rather than copied. ImageFiles must hold at least one path, since index 0
+            // Clear acts on the copy held before, then a copy of the caller's list is kept, so the
+            // caller's list is left as it is. ImageFiles must hold at least one path, since index 0
             // is read at once.
             this.imageFileList.Clear();
 
-            this.imageFileList = ImageFiles;
+            this.imageFileList = new List<string>(ImageFiles);
             this.imageIndex = 0;
             this.SetImage(this.imageFileList[imageIndex], true, IMAGE_SCALE_DEF);
         }
@@ -224,14 +219,6 @@ namespace SolLib.Control
 
             ResumeLayout();
         }
-        /// <summary>
-        /// Abort callback for GetThumbnailImage; returning false lets the copy always complete.
-        /// </summary>
-        private static bool dummy()
-        {
-            return false;
-        }
-
         private async void LoadImage(string FilePath, int ImageScale, int ImageRotate, string id, bool ImageLoad = true)
         {
             Image bmp = null;
@@ -243,19 +230,18 @@ namespace SolLib.Control
                 // controls.
                 await Task.Run(() =>
                 {
-                    // Enqueue step: spin while the flag is set, then set it and append this id.
-                    // The finally clears the flag on break and on continue alike.
+                    // Enqueue step: spin until this thread holds syncObject, then append this id.
+                    // The finally releases it on break and on continue alike, if this thread holds
+                    // it.
                     while (true)
                     {
                         try
                         {
-                            if (isLock)
+                            if (!Monitor.TryEnter(syncObject))
                             {
                                 System.Threading.Thread.Sleep(1);
                                 continue;
                             }
-
-                            isLock = true;
 
                             processList.Add(id);
                             break;
@@ -266,7 +252,7 @@ namespace SolLib.Control
                         }
                         finally
                         {
-                            isLock = false;
+                            if (Monitor.IsEntered(syncObject)) Monitor.Exit(syncObject);
                         }
                     }
 
@@ -276,16 +262,16 @@ namespace SolLib.Control
                     {
                         try
                         {
-                            if (isLock)
+                            if (!Monitor.TryEnter(syncObject))
                             {
                                 System.Threading.Thread.Sleep(1);
                                 continue;
                             }
 
-                            isLock = true;
-
                             if (processList.FindIndex((a) => a == id) != 0)
                             {
+                                // Released before the sleep, so the loads ahead can take it.
+                                Monitor.Exit(syncObject);
                                 Thread.Sleep(1);
                                 continue;
                             }
@@ -300,7 +286,7 @@ namespace SolLib.Control
                         }
                         finally
                         {
-                            isLock = false;
+                            if (Monitor.IsEntered(syncObject)) Monitor.Exit(syncObject);
                         }
                     }
 
@@ -308,6 +294,9 @@ namespace SolLib.Control
                     {
                         if (ImageLoad)
                         {
+                            // A file that fails to load leaves no cache, so the previous file's
+                            // bitmap is not shown under this name.
+                            _ImageCache = null;
                             using (var fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
                             {
                                 // The file is copied into memory before the Bitmap is built, so
@@ -353,17 +342,20 @@ namespace SolLib.Control
                             }
                         }
 
-                        // A 3 px red outline is drawn for each area onto a full-size copy made by
-                        // GetThumbnailImage, so _ImageCache itself stays unmarked for later
-                        // redraws.
-                        if (_ImageCache != null && rectPoint.Count != 0)
+                        // A 3 px red outline is drawn for each area onto a full-size copy, which
+                        // is the image shown, so _ImageCache itself stays upright and unmarked for
+                        // later redraws.
+                        if (_ImageCache != null)
                         {
-                            bmp = _ImageCache.GetThumbnailImage(_ImageCache.Width, _ImageCache.Height, dummy, System.IntPtr.Zero);
-                            var g = System.Drawing.Graphics.FromImage(bmp);
-                            var redPen = new Pen(new SolidBrush(Color.FromArgb(255, 255, 0, 0)), 3);
-                            foreach (var r in rectPoint)
+                            bmp = new Bitmap(_ImageCache);
+                            using (var g = System.Drawing.Graphics.FromImage(bmp))
+                            using (var redBrush = new SolidBrush(Color.FromArgb(255, 255, 0, 0)))
+                            using (var redPen = new Pen(redBrush, 3))
                             {
-                                g.DrawPolygon(redPen, r.Positions());
+                                foreach (var r in rectPoint)
+                                {
+                                    g.DrawPolygon(redPen, r.Positions());
+                                }
                             }
                         }
 
@@ -375,13 +367,11 @@ namespace SolLib.Control
 
                         try
                         {
-                            if (isLock)
+                            if (!Monitor.TryEnter(syncObject))
                             {
                                 System.Threading.Thread.Sleep(1);
                                 continue;
                             }
-
-                            isLock = true;
 
                             processList.Remove(id);
                             break;
@@ -392,7 +382,7 @@ namespace SolLib.Control
                         }
                         finally
                         {
-                            isLock = false;
+                            if (Monitor.IsEntered(syncObject)) Monitor.Exit(syncObject);
                         }
                     }
                 });
@@ -408,10 +398,10 @@ namespace SolLib.Control
                 // or running.
                 if (_FileFullPath == FilePath)
                 {
-                    // The marked copy is shown when areas exist; otherwise the cache itself is
-                    // shown.
+                    // The copy is shown; the cache itself only if no copy could be made. With no
+                    // image, as after a failed load, the toolbar stays hidden.
                     Ctrl_Picture.Image = bmp != null ? bmp : _ImageCache;
-                    Ctrl_toolbarScale.Visible = true;
+                    Ctrl_toolbarScale.Visible = Ctrl_Picture.Image != null;
 
                     if (ImageLoad)
                     {
@@ -419,7 +409,7 @@ namespace SolLib.Control
                     }
                 }
 
-                if (Ctrl_Picture.Image != null)
+                if (_FileFullPath == FilePath && Ctrl_Picture.Image != null)
                 {
                     if (ImageLoad)
                     {
@@ -429,8 +419,7 @@ namespace SolLib.Control
                     }
 
 
-                    // RotateFlip changes the displayed bitmap in place, which may be _ImageCache
-                    // itself.
+                    // RotateFlip changes the displayed copy in place.
                     switch (ImageRotate)
                     {
                         case 1:     //90°
@@ -498,13 +487,13 @@ namespace SolLib.Control
         public int ImageScale
         {
             get { return imageScale; }
-            // Does nothing until an image is displayed; otherwise it passes value minus 100 to
-            // ScaleImage, which applies the 30 to 500 bounds.
+            // Does nothing until an image is displayed; otherwise it passes value minus the current
+            // scale to ScaleImage, which applies the 30 to 500 bounds.
             set
             {
                 if (Ctrl_Picture.Image != null)
                 {
-                    ScaleImage(value - IMAGE_SCALE_DEF);
+                    ScaleImage(value - imageScale);
                 }
             }
         }

@@ -90,6 +90,8 @@ namespace Apps.Tests
             Assert.Equal(500, view.ImageScale);
             Click(view, "Ctrl_btnScaleUp_Click");
             Assert.Equal(500, view.ImageScale);
+            view.ImageScale = 140;
+            Assert.Equal(140, view.ImageScale);
             Click(view, "Ctrl_btnFit_Click");
             Assert.Equal(100, view.ImageScale);
             Assert.Equal(DockStyle.Fill, Picture(view).Dock);
@@ -122,6 +124,13 @@ namespace Apps.Tests
             Assert.Equal(3, view.ImageRotate);
             Assert.Equal(new Size(30, 40), Picture(view).Image.Size);
             Assert.Equal(3, changed);
+
+            // A redraw with areas turns the upright image, not the one turned before.
+            view.rectPoint.Add(new RectPoint());
+            var turned = Picture(view).Image;
+            view.SetImage(path, false, 100, 1);
+            WaitFor(() => Picture(view).Image != turned);
+            Assert.Equal(new Size(30, 40), Picture(view).Image.Size);
             host.Close();
         }
 
@@ -141,6 +150,9 @@ namespace Apps.Tests
             Click(view, "Ctrl_Next_Click");
             Assert.Equal(Path.GetFileName(files[1]), name.Text);
             WaitFor(() => Picture(view).Image != null);
+
+            view.SetImageList(files);
+            Assert.Equal(3, files.Count);
             host.Close();
         }
 
@@ -154,8 +166,9 @@ namespace Apps.Tests
             WaitFor(() => Picture(view).Image != null);
 
             view.rectPoint.Add(new RectPoint { TopLeft = new Point(10, 10), TopRight = new Point(50, 10), BottomLeft = new Point(10, 50), BottomRight = new Point(50, 50) });
+            var plain = Picture(view).Image;
             view.Image = path;
-            WaitFor(() => Picture(view).Image != Field<Image>(view, "_ImageCache"));
+            WaitFor(() => Picture(view).Image != plain);
             Color marked = ((Bitmap)Picture(view).Image).GetPixel(30, 10);
             Assert.True(marked.R > 200 && marked.G < 60 && marked.B < 60);
             Color clean = ((Bitmap)Field<Image>(view, "_ImageCache")).GetPixel(30, 10);

@@ -398,9 +398,9 @@ namespace SolLib.Control
                 // or running.
                 if (_FileFullPath == FilePath)
                 {
-                    // The copy is shown; the cache itself only if no copy could be made. With no
-                    // image, as after a failed load, the toolbar stays hidden.
-                    Ctrl_Picture.Image = bmp != null ? bmp : _ImageCache;
+                    // Only the copy is shown, never the cache itself. With no copy, as after a
+                    // failed load, the picture is empty and the toolbar stays hidden.
+                    Ctrl_Picture.Image = bmp;
                     Ctrl_toolbarScale.Visible = Ctrl_Picture.Image != null;
 
                     if (ImageLoad)

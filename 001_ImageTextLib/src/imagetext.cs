@@ -66,7 +66,7 @@ namespace ImageTextLib
 
         public string ReadText(string ImagePath)
         {
-            using (FileStream st = File.Open(ImagePath, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
+            using (FileStream st = File.Open(ImagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 return ReadText(st);
             }

@@ -41,7 +41,7 @@ namespace JpgViewer {
 
 #if DEBUG
                 Debug.WriteLine("Update Ver:{0}", iVersion);
-                Debug.WriteLine("MD5:{0}", _FileHash);
+                Debug.WriteLine(string.Format("MD5:{0}", _FileHash));
 #endif
                 if (iVersion > Const.VERSION && !string.IsNullOrEmpty(_FileHash)) {
                     return true;
@@ -77,8 +77,8 @@ namespace JpgViewer {
                 System.Net.WebRequest objRequest = System.Net.HttpWebRequest.Create(FileUrl);
                 WebResponse objResponse = objRequest.GetResponse();
 
-                using (System.IO.Stream objStream = objResponse.GetResponseStream()) {
-                    System.IO.FileStream objFileStream = new System.IO.FileStream(filePathName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                using (System.IO.Stream objStream = objResponse.GetResponseStream())
+                using (System.IO.FileStream objFileStream = new System.IO.FileStream(filePathName, System.IO.FileMode.Create, System.IO.FileAccess.Write)) {
 
                     const int bufferSize = 1024;
                     byte[] buffer = new byte[bufferSize];

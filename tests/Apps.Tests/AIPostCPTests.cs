@@ -62,8 +62,19 @@ namespace Apps.Tests
             return folder;
         }
 
+        /// <summary>
+        /// Under mono a service call made while the WinForms context is current (it is installed
+        /// when a control is made) can stall for the binding's whole timeout, so the calls here
+        /// run without it.
+        /// </summary>
+        static void NoFormsContext()
+        {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+        }
+
         static User SignIn()
         {
+            NoFormsContext();
             var user = new User();
             Assert.True(user.Login("u1", "pw"));
             return user;
@@ -82,6 +93,7 @@ namespace Apps.Tests
                 var form = new Form();
                 form.Controls.Add(contents);
                 form.Show();
+                NoFormsContext();
                 var settings = SolLibTests.Field<CTRL_MenuButton>(contents, "menuSettings");
                 var history = SolLibTests.Field<CTRL_MenuButton>(contents, "menuHistory");
                 var logs = SolLibTests.Field<ListView>(SolLibTests.Field<CTRL_History>(contents, "contentsHistory"), "listLogs");

@@ -344,8 +344,8 @@ namespace SolLib.Control
 
                         // A 3 px red outline is drawn for each area onto a full-size copy, which
                         // is the image shown, so _ImageCache itself stays upright and unmarked for
-                        // later redraws.
-                        if (_ImageCache != null)
+                        // later redraws. A repeat with no areas shows nothing new, so it makes none.
+                        if (_ImageCache != null && (ImageLoad || rectPoint.Count != 0))
                         {
                             bmp = new Bitmap(_ImageCache);
                             using (var g = System.Drawing.Graphics.FromImage(bmp))

@@ -22,7 +22,7 @@ namespace JpgViewer
         private const int COL_OLD_COMPANY = 0;
         private const int COL_NEW_COMPANY = 1;
         private const int COL_NEW_SUMMARY = 2;
-        private const int COL_NEW_ACCOUNT_DEBITY = 3;
+        private const int COL_NEW_ACCOUNT_DEBIT = 3;
         private const int COL_NEW_SUBACCOUNT_DEBIT = 4;
         private const int COL_NEW_DEPARTMENT_DEBIT = 5;
         private const int COL_NEW_CTAX_DEBIT = 6;
@@ -45,34 +45,31 @@ namespace JpgViewer
             {
                 using (TextFieldParser tfp = new TextFieldParser(FilePath, Encoding.GetEncoding("Shift_JIS")))
                 {
-                    tfp.Delimiters = new string[1]
-                    {
-            ","
-                    };
+                    tfp.Delimiters = new string[] { "," };
                     tfp.TrimWhiteSpace = false;
                     // The first row is read and discarded as a header.
-                    string[] array = tfp.ReadFields();
+                    string[] fields = tfp.ReadFields();
                     while (!tfp.EndOfData)
                     {
-                        array = tfp.ReadFields();
-                        if (array != null)
+                        fields = tfp.ReadFields();
+                        if (fields != null)
                         {
                             ConverterExValue converterExValue = new ConverterExValue();
-                            converterExValue.KeyCompany = getValue(array, 0);
+                            converterExValue.KeyCompany = getValue(fields, COL_OLD_COMPANY);
                             // Rows with an empty first column are dropped, since a rule is found
                             // by an exact company match or by the key "[*]".
                             if (!string.IsNullOrEmpty(converterExValue.KeyCompany))
                             {
-                                converterExValue.NewCompany = getValue(array, 1);
-                                converterExValue.NewSummary = getValue(array, 2);
-                                converterExValue.NewAccount_Debit = getValue(array, 3);
-                                converterExValue.NewSubAccountDebit = getValue(array, 4);
-                                converterExValue.NewDepartmentDebit = getValue(array, 5);
-                                converterExValue.NewCTaxDebit = getValue(array, 6);
-                                converterExValue.NewAccount_Credit = getValue(array, 7);
-                                converterExValue.NewSubAccountCredit = getValue(array, 8);
-                                converterExValue.NewDepartmentCredit = getValue(array, 9);
-                                converterExValue.NewCTaxCredit = getValue(array, COL_NEW_CTAX_CREDIT);
+                                converterExValue.NewCompany = getValue(fields, COL_NEW_COMPANY);
+                                converterExValue.NewSummary = getValue(fields, COL_NEW_SUMMARY);
+                                converterExValue.NewAccount_Debit = getValue(fields, COL_NEW_ACCOUNT_DEBIT);
+                                converterExValue.NewSubAccountDebit = getValue(fields, COL_NEW_SUBACCOUNT_DEBIT);
+                                converterExValue.NewDepartmentDebit = getValue(fields, COL_NEW_DEPARTMENT_DEBIT);
+                                converterExValue.NewCTaxDebit = getValue(fields, COL_NEW_CTAX_DEBIT);
+                                converterExValue.NewAccount_Credit = getValue(fields, COL_NEW_ACCOUNT_CREDIT);
+                                converterExValue.NewSubAccountCredit = getValue(fields, COL_NEW_SUBACCOUNT_CREDIT);
+                                converterExValue.NewDepartmentCredit = getValue(fields, COL_NEW_DEPARTMENT_CREDIT);
+                                converterExValue.NewCTaxCredit = getValue(fields, COL_NEW_CTAX_CREDIT);
                                 if (!converterExValue.AllBlank)
                                 {
                                     convertTable.Add(converterExValue);
@@ -97,10 +94,10 @@ namespace JpgViewer
             // by AddText.
             using (FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
             {
-                bool flag = false;
-                imagetext imagetext = new imagetext();
+                bool isFound = false;
+                imagetext imageText = new imagetext();
                 JournalModel journalModel = new JournalModel();
-                journalModel.Load(imagetext.ReadText(fs));
+                journalModel.Load(imageText.ReadText(fs));
                 // An image with no journal records is left untouched.
                 if (journalModel.Record.Count == 0)
                 {
@@ -111,31 +108,31 @@ namespace JpgViewer
                 {
                     // Only the first record with this uid is processed, because the break further
                     // down ends the scan after it.
-                    if (!item.ContainsKey("uid") || !(item["uid"] == DataID))
+                    if (!item.ContainsKey("uid") || item["uid"] != DataID)
                     {
                         continue;
                     }
 
-                    string text = item.ContainsKey("company") ? item["company"] : string.Empty;
+                    string company = item.ContainsKey("company") ? item["company"] : string.Empty;
                     // A matching record with no company stops the search entirely, so nothing is
                     // written back.
-                    if (string.IsNullOrEmpty(text))
+                    if (string.IsNullOrEmpty(company))
                     {
                         break;
                     }
 
                     foreach (ConverterExValue converterExValue in convertTable)
                     {
-                        if (!(text == converterExValue.KeyCompany) && !(converterExValue.KeyCompany == "[*]"))
+                        if (company != converterExValue.KeyCompany && converterExValue.KeyCompany != "[*]")
                         {
                             continue;
                         }
 
-                        // text takes the new company, so later rules are matched against the
+                        // company is updated as well, so later rules are matched against the
                         // renamed company: rules A to B and then B to C turn A into C in one pass.
                         // With IsOverwrite, a non-empty NewCompany always wins; an empty one keeps
                         // the current company.
-                        text = (item["company"] = ConvertValue(item, "company", converterExValue.NewCompany, IsOverwrite: true));
+                        company = item["company"] = ConvertValue(item, "company", converterExValue.NewCompany, IsOverwrite: true);
                         // The remaining fields pass the rule's value together with its If value,
                         // which selects whether a field is filled when blank or replaced only when
                         // it holds a given value.
@@ -152,14 +149,14 @@ namespace JpgViewer
 
                     // Set even when no rule matched, so the journal is rewritten for any found
                     // record that has a company.
-                    flag = true;
+                    isFound = true;
                     break;
                 }
 
-                if (flag)
+                if (isFound)
                 {
-                    imagetext.ClearText(fs);
-                    imagetext.AddText(fs, journalModel.getXML());
+                    imageText.ClearText(fs);
+                    imageText.AddText(fs, journalModel.getXML());
                 }
             }
         }
@@ -172,12 +169,12 @@ namespace JpgViewer
         /// </summary>
         private string ConvertValue(Dictionary<string, string> Item, string Tag, string NewValue, bool IsOverwrite = false)
         {
-            string text = (Item.ContainsKey(Tag) ? Item[Tag] : string.Empty);
+            string current = Item.ContainsKey(Tag) ? Item[Tag] : string.Empty;
             if (!IsOverwrite || string.IsNullOrEmpty(NewValue))
             {
-                if (!string.IsNullOrEmpty(text) && !(text == "◎"))
+                if (!string.IsNullOrEmpty(current) && current != "◎")
                 {
-                    return text;
+                    return current;
                 }
             }
 
@@ -191,20 +188,20 @@ namespace JpgViewer
         /// </summary>
         private string ConvertValue(Dictionary<string, string> Item, string Tag, string NewValue, string NewValueIf)
         {
-            string text = (Item.ContainsKey(Tag) ? Item[Tag] : string.Empty);
+            string current = Item.ContainsKey(Tag) ? Item[Tag] : string.Empty;
             if (string.IsNullOrEmpty(NewValueIf))
             {
-                if (!string.IsNullOrEmpty(text) && !(text == "◎"))
+                if (!string.IsNullOrEmpty(current) && current != "◎")
                 {
-                    return text;
+                    return current;
                 }
 
                 return NewValue;
             }
 
-            if (!(text == NewValueIf))
+            if (current != NewValueIf)
             {
-                return text;
+                return current;
             }
 
             return NewValue;

@@ -340,9 +340,9 @@ namespace JpgViewer
         /// </summary>
         private const int COL_UT_SUMMARY = 1;
         private const int COL_SUMMARY = 2;
-        private const int COL_UT_ACCOUNT_DEBITY = 3;
+        private const int COL_UT_ACCOUNT_DEBIT = 3;
         private const int COL_ACCOUNT_DEBIT = 4;
-        private const int COL_UT_ACCOUNT_CREDITY = 5;
+        private const int COL_UT_ACCOUNT_CREDIT = 5;
         private const int COL_ACCOUNT_CREDIT = 6;
 
         //Loadメソッド
@@ -359,14 +359,14 @@ namespace JpgViewer
                 parser.Delimiters = new string[] { "," };
                 // The first row is read and discarded as a header; a file with only a header
                 // produces an empty table and returns true.
-                string[] bu = parser.ReadFields();
+                string[] fields = parser.ReadFields();
                 while (!parser.EndOfData)
                 {
-                    bu = parser.ReadFields();
+                    fields = parser.ReadFields();
                     ConverterValue value = new ConverterValue();
 
                     //部門コード（キー）
-                    string KeyCompany = getValue(bu, COL_COMPANY);
+                    string KeyCompany = getValue(fields, COL_COMPANY);
 
                     // A repeated company key rejects the whole file. Example: two rows keyed "A01"
                     // return false, and the previous table stays in use.
@@ -379,22 +379,22 @@ namespace JpgViewer
                         value.Company = KeyCompany;
 
                         //摘要の更新タイプ
-                        value.utSummary = getType(bu, COL_UT_SUMMARY);
+                        value.utSummary = getType(fields, COL_UT_SUMMARY);
 
                         //摘要
-                        value.Summary = getValue(bu, COL_SUMMARY);
+                        value.Summary = getValue(fields, COL_SUMMARY);
 
                         //借方取引先の更新タイプ
-                        value.utAccount_Debit = getType(bu, COL_UT_ACCOUNT_DEBITY);
+                        value.utAccount_Debit = getType(fields, COL_UT_ACCOUNT_DEBIT);
 
                         //借方
-                        value.Account_Debit = getValue(bu, COL_ACCOUNT_DEBIT);
+                        value.Account_Debit = getValue(fields, COL_ACCOUNT_DEBIT);
 
                         //貸方取引先の更新タイプ
-                        value.utAccount_Credit = getType(bu, COL_UT_ACCOUNT_CREDITY);
+                        value.utAccount_Credit = getType(fields, COL_UT_ACCOUNT_CREDIT);
 
                         //貸方
-                        value.Account_Credit = getValue(bu, COL_ACCOUNT_CREDIT);
+                        value.Account_Credit = getValue(fields, COL_ACCOUNT_CREDIT);
 
                         // IsError is set when any update-type column held something other than
                         // empty, "0", "1" or "2". Example: "3" in column 1 rejects the file.
@@ -421,11 +421,10 @@ namespace JpgViewer
             // from it and written back through the same stream.
             using (var fs = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
             {
-                ImageTextLib.imagetext converter = new ImageTextLib.imagetext();
-                var reader = converter.ReadText(fs);
+                ImageTextLib.imagetext imageText = new ImageTextLib.imagetext();
 
                 OCRJsonLib.JournalModel journalModel = new OCRJsonLib.JournalModel();
-                journalModel.Load(reader);
+                journalModel.Load(imageText.ReadText(fs));
 
                 // A file with no records returns before AddText, so it is left unwritten.
                 if (journalModel.Record.Count == 0)
@@ -471,8 +470,8 @@ namespace JpgViewer
 
                 // Reached only after the loop finishes without an early return. It replaces the
                 // note with the whole model, corrected records included, through the stream.
-                converter.ClearText(fs);
-                converter.AddText(fs, journalModel.getXML());
+                imageText.ClearText(fs);
+                imageText.AddText(fs, journalModel.getXML());
             }
         }
 

@@ -41,25 +41,25 @@ namespace JpgViewer
             string DefValue = string.Empty;
             switch (Tag)
             {
-                case "settings_csv_bg":
+                case Const.SETTINGS_CSV_BG_CHANGE:
                     DefValue = "0";
                     break;
-                case "settings_csv_on_r":
+                case Const.SETTINGS_CSV_ON_CHANGE_BGCOLOR_R:
                     DefValue = "255";
                     break;
-                case "settings_csv_on_g":
+                case Const.SETTINGS_CSV_ON_CHANGE_BGCOLOR_G:
                     DefValue = "255";
                     break;
-                case "settings_csv_on_b":
+                case Const.SETTINGS_CSV_ON_CHANGE_BGCOLOR_B:
                     DefValue = "255";
                     break;
-                case "settings_csv_off_r":
+                case Const.SETTINGS_CSV_OFF_CHANGE_BGCOLOR_R:
                     DefValue = "164";
                     break;
-                case "settings_csv_off_g":
+                case Const.SETTINGS_CSV_OFF_CHANGE_BGCOLOR_G:
                     DefValue = "164";
                     break;
-                case "settings_csv_off_b":
+                case Const.SETTINGS_CSV_OFF_CHANGE_BGCOLOR_B:
                     DefValue = "164";
                     break;
             }

@@ -32,7 +32,7 @@ namespace JpgViewer {
             // バージョン確認
             try {
                 XmlDocument xmlDoc = new XmlDocument();
-                using (System.IO.StreamReader sr = new System.IO.StreamReader(((HttpWebResponse) WebRequest.Create(string.Format("{0}update.xml", ConfigurationManager.AppSettings["update"])).GetResponse()).GetResponseStream())) {
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(WebRequest.Create(string.Format("{0}update.xml", ConfigurationManager.AppSettings["update"])).GetResponse().GetResponseStream())) {
                     xmlDoc.LoadXml(sr.ReadToEnd());
                 }
 

@@ -71,11 +71,8 @@ namespace AIPostCP
             }
             if (!string.IsNullOrEmpty(this.textWinId.Text))
             {
-                string[] array = this.textWinId.Text.Split(new char[]
-                {
-                    '\\'
-                });
-                if (array.Length > 2)
+                string[] idParts = this.textWinId.Text.Split('\\');
+                if (idParts.Length > 2)
                 {
                     MessageBox.Show("ログインIDが正しくありません。", "SPRAI AIポスト設定", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return;
@@ -109,10 +106,10 @@ namespace AIPostCP
         /// </summary>
         private string LocalToUNC(string localPath, int maxLen = 2048)
         {
-            IntPtr intPtr;
+            IntPtr buffer;
             try
             {
-                intPtr = Marshal.AllocHGlobal(maxLen);
+                buffer = Marshal.AllocHGlobal(maxLen);
             }
             catch (OutOfMemoryException)
             {
@@ -123,11 +120,11 @@ namespace AIPostCP
                 // Info level 1 fills the buffer with a UNIVERSAL_NAME_INFO structure; its first
                 // field is a pointer to the UNC string, held in the same buffer, which is why it
                 // is read with ReadIntPtr.
-                if (DLG_AIPostSettings.WNetGetUniversalNameA(localPath, 1, intPtr, ref maxLen) != 0)
+                if (WNetGetUniversalNameA(localPath, 1, buffer, ref maxLen) != 0)
                 {
                     return localPath;
                 }
-                return Marshal.PtrToStringAnsi(Marshal.ReadIntPtr(intPtr));
+                return Marshal.PtrToStringAnsi(Marshal.ReadIntPtr(buffer));
             }
             catch (Exception)
             {
@@ -136,7 +133,7 @@ namespace AIPostCP
             finally
             {
                 // The string is copied out before this runs, so freeing the buffer here is fine.
-                Marshal.FreeHGlobal(intPtr);
+                Marshal.FreeHGlobal(buffer);
             }
         }
 
@@ -150,25 +147,19 @@ namespace AIPostCP
         /// </summary>
         public bool IsMountFolder(string FolderPath)
         {
-            string[] array = FolderPath.TrimEnd(new char[]
-            {
-                Path.DirectorySeparatorChar
-            }).Split(new char[]
-            {
-                Path.DirectorySeparatorChar
-            });
-            string text = "";
-            foreach (string text2 in array)
+            string[] parts = FolderPath.TrimEnd(Path.DirectorySeparatorChar).Split(Path.DirectorySeparatorChar);
+            string folder = "";
+            foreach (string part in parts)
             {
                 // For C:\data\x this builds C:\, C:\data\ and C:\data\x\ in turn.
-                text = text + text2 + Path.DirectorySeparatorChar;
+                folder = folder + part + Path.DirectorySeparatorChar;
                 // A UNC path such as \\host\share splits with two empty leading parts, giving the
                 // prefixes "\" and "\\", which are not directories and are skipped.
-                if (!(text == "\\") && !(text == "\\\\"))
+                if (folder != "\\" && folder != "\\\\")
                 {
-                    if (Directory.Exists(text))
+                    if (Directory.Exists(folder))
                     {
-                        DirectoryInfo directoryInfo = new DirectoryInfo(text);
+                        DirectoryInfo directoryInfo = new DirectoryInfo(folder);
                         if ((directoryInfo.Attributes & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
                         {
                             return true;

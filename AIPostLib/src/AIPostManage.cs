@@ -125,8 +125,8 @@ namespace AIPostLib
 			// before giving up.
 			int RetryCount = 0;
 			byte[] FileData = null;
-			string AIOriginalFileData = string.Empty;
-			string AIOCRFileData = string.Empty;
+			string OriginalFilePath = string.Empty;
+			string ResultFilePath = string.Empty;
 			while (true)
 			{
 				try
@@ -152,27 +152,27 @@ namespace AIPostLib
 								break;
 						}
 						string BasePath = DateTime.Now.ToString("yyyyMMdd");
-						AIOriginalFileData = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, "03_Original");
-						AIOCRFileData = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, "02_解析結果");
+						OriginalFilePath = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, "03_Original");
+						ResultFilePath = Path.Combine(_LocalSettings.GetAIFolder(), "AIポスト", FileTypeFolder, "02_解析結果");
 						// The relative path keeps any subfolders below 01_依頼. For sub\a.jpg, the
 						// original goes to 03_Original\sub\<yyyyMMdd>\a.jpg and the result name
 						// becomes 02_解析結果\sub\<yyyyMMdd>\a.jpg.
-						AIOriginalFileData = Path.Combine(AIOriginalFileData, FileItem.Value.FilePath);
-						AIOCRFileData = Path.Combine(AIOCRFileData, FileItem.Value.FilePath);
-						AIOriginalFileData = Path.Combine(Path.GetDirectoryName(AIOriginalFileData), BasePath);
-						AIOCRFileData = Path.Combine(Path.GetDirectoryName(AIOCRFileData), BasePath);
-						Directory.CreateDirectory(AIOriginalFileData);
-						Directory.CreateDirectory(AIOCRFileData);
-						// AIOCRFileData is used only as the base name for an error note on
+						OriginalFilePath = Path.Combine(OriginalFilePath, FileItem.Value.FilePath);
+						ResultFilePath = Path.Combine(ResultFilePath, FileItem.Value.FilePath);
+						OriginalFilePath = Path.Combine(Path.GetDirectoryName(OriginalFilePath), BasePath);
+						ResultFilePath = Path.Combine(Path.GetDirectoryName(ResultFilePath), BasePath);
+						Directory.CreateDirectory(OriginalFilePath);
+						Directory.CreateDirectory(ResultFilePath);
+						// ResultFilePath is used only as the base name for an error note on
 						// failure, because successful results are written by DownLoad.
-						AIOriginalFileData = getUniqueFilePath(AIOriginalFileData, Path.GetFileName(FilePath));
-						AIOCRFileData = getUniqueFilePath(AIOCRFileData, Path.GetFileName(FilePath));
+						OriginalFilePath = getUniqueFilePath(OriginalFilePath, Path.GetFileName(FilePath));
+						ResultFilePath = getUniqueFilePath(ResultFilePath, Path.GetFileName(FilePath));
 						// Read once the names are built, so that a file that cannot be read gets
 						// its error note where the result would have gone.
 						byte[] ReadData = _service.ReadFile(FilePath);
 						// Moving the original out of the request folder stops a later rescan from
 						// queuing it again.
-						File.Move(FilePath, AIOriginalFileData);
+						File.Move(FilePath, OriginalFilePath);
 						FileData = ReadData;
 					}
 					// A return of 1 means the upload was accepted. Any other value is retried,
@@ -201,7 +201,7 @@ namespace AIPostLib
 							// After the fifth retry the entry is removed, and a text note such as
 							// a.jpg.txt is written where the result would have gone.
 							_service.RequestwaitFile.TryRemove(FilePath, out _);
-							CreateErrFile(string.Format("{0}.txt", AIOCRFileData), "AI解析に失敗しました。\r\nインターネットへの接続状況を確認してください。");
+							CreateErrFile(string.Format("{0}.txt", ResultFilePath), "AI解析に失敗しました。\r\nインターネットへの接続状況を確認してください。");
 						}
 					}
 				}
@@ -218,7 +218,7 @@ namespace AIPostLib
 					else
 					{
 						_service.RequestwaitFile.TryRemove(FilePath, out _);
-						CreateErrFile(string.Format("{0}.txt", AIOCRFileData), "AI解析に失敗しました。\r\nインターネットへの接続状況を確認してください。");
+						CreateErrFile(string.Format("{0}.txt", ResultFilePath), "AI解析に失敗しました。\r\nインターネットへの接続状況を確認してください。");
 					}
 				}
 				// Leaves the loop after success or after giving up. Only the continue statements
@@ -468,7 +468,7 @@ namespace AIPostLib
 			// the queue.
 			_service.ReStart(_LocalSettings.IsAIService(), _LocalSettings.GetAIFolder(), License, IsForcedReload);
 			//サーバー側の件数を取得 AIの状態に関わらず取得する。
-			ReloadCenterCount((IsLogin && IsForcedReload));
+			ReloadCenterCount(IsLogin && IsForcedReload);
 			IsForcedReload = false;
 		}
 

@@ -215,8 +215,8 @@ namespace AIPostLib
 				{
 					// Searches all subfolders. Upper-casing the extension makes .jpg and .JPG
 					// match, but .jpeg does not.
-					IEnumerable<string> DicFile = Directory.EnumerateFiles(Folder, "*.*", SearchOption.AllDirectories);
-					foreach (string s in DicFile)
+					IEnumerable<string> Files = Directory.EnumerateFiles(Folder, "*.*", SearchOption.AllDirectories);
+					foreach (string s in Files)
 					{
 						// Any enumeration error ends the scan silently, and entries queued before
 						// the error stay queued.
@@ -436,12 +436,12 @@ namespace AIPostLib
 			// Builds <root>\AIポスト\<type>\01_依頼\ with a trailing separator. With root C:\R, the
 			// path C:\R\AIポスト\領収書\01_依頼\sub\a.jpg yields sub\a.jpg, and a path with any other
 			// prefix yields an empty string.
-			string rooType = Path.Combine(_RootDirectory, "AIポスト", FolderName, "01_依頼") + Path.DirectorySeparatorChar;
-			if (FullPath.IndexOf(rooType) != 0)
+			string RequestFolder = Path.Combine(_RootDirectory, "AIポスト", FolderName, "01_依頼") + Path.DirectorySeparatorChar;
+			if (FullPath.IndexOf(RequestFolder) != 0)
 			{
 				return string.Empty;
 			}
-			return FullPath.Substring(rooType.Length);
+			return FullPath.Substring(RequestFolder.Length);
 		}
 
 		/// <summary>

@@ -304,11 +304,11 @@ namespace AIPostLib
 				int Result = _aiservice.GetLogData(UserID, Password, out Data);
 				if (Result == 1)
 				{
-					foreach (AIPostWS.LogData Count in Data)
+					foreach (AIPostWS.LogData Log in Data)
 					{
 						// Each server row becomes one LogRecord, in the order received, and only
 						// when the result is 1.
-						Logs.Add(new LogRecord(Count.AIDate, Count.FilType, Count.FilePath, Count.Count));
+						Logs.Add(new LogRecord(Log.AIDate, Log.FilType, Log.FilePath, Log.Count));
 					}
 				}
 				return Result;

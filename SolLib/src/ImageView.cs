@@ -62,7 +62,7 @@ namespace SolLib.Control
         /// </summary>
         private int imageRotate = 0;
 
-        private bool isDraging = false;
+        private bool isDragging = false;
         /// <summary>
         /// Mouse position inside the picture where the drag started.
         /// </summary>
@@ -534,7 +534,7 @@ namespace SolLib.Control
             }
         }
 
-        /// <paraM name="Percent">サイズ変更を行うパーセント値（> 0 : 拡大, 0 : ステイ, < 0 : 縮小）</paraM>
+        /// <param name="Percent">サイズ変更を行うパーセント値（> 0 : 拡大, 0 : ステイ, < 0 : 縮小）</param>
         private void ScaleImage(int Percent)
         {
             if (string.IsNullOrEmpty(_FileFullPath)) return;
@@ -601,14 +601,14 @@ namespace SolLib.Control
                 && (Ctrl_Picture.Width >= this.Width || Ctrl_Picture.Height >= this.Height)
                 )
             {
-                isDraging = true;
+                isDragging = true;
                 diffPoint = e.Location;
             }
         }
 
         private void Ctrl_Picture_MouseMove(object sender, MouseEventArgs e)
         {
-            if (!isDraging) return;
+            if (!isDragging) return;
 
             // The mouse coordinates are relative to the picture, so shifting it by the cursor's
             // offset from the grab point keeps that point under the cursor. For example, a grab at
@@ -621,7 +621,7 @@ namespace SolLib.Control
 
         private void Ctrl_Picture_MouseUp(object sender, MouseEventArgs e)
         {
-            isDraging = false;
+            isDragging = false;
         }
 
         /// <summary>
